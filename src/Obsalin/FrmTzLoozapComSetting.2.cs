@@ -1,0 +1,9 @@
+using Obsalin;
+using Sunny.UI;
+
+namespace Obsalin 
+{
+   public partial class FrmTzLoozapComSetting : UIEditForm
+   {
+   }
+}
