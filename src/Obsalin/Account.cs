@@ -1,0 +1,14 @@
+namespace Obsalin
+{
+    public class Account
+    {
+        public string Code { get; set; }
+        public string Id { get; set; }
+
+        public Account(string code, string id)
+        {
+            Code = code;
+            Id = id;
+        }
+    }
+}

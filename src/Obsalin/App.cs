@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace Obsalin
+{
+    public static class App
+    {
+        public static List<Form> TranslateForms = new List<Form>();
+
+        public static void Debug(string message, string source)
+        {
+            Console.WriteLine($"{DateTime.UtcNow:s} [{source}] {message}");
+        }
+    }
+}

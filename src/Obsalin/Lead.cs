@@ -1,0 +1,18 @@
+namespace Obsalin
+{
+    public class Lead
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Phone { get; set; }
+        public string Url { get; set; }
+
+        public Lead(string id, string name, string phone, string url)
+        {
+            Id = id;
+            Name = name;
+            Phone = phone;
+            Url = url;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Obsalin
+{
+    public class Log
+    {
+        public DateTime Time { get; set; }
+        public string Message { get; set; }
+
+        public Log(string message)
+        {
+            Time = DateTime.UtcNow;
+            Message = message;
+        }
+    }
+}
