@@ -133,7 +133,7 @@ namespace Obsalin
                 }
                 i = 3;
                 Session.Config.Username = Username.Text;
-                Session.Config.Password = (Password.Text).EncryptRSA("");
+                Session.Config.Password = (Password.Text).EncryptRSA("₠₵₣₲₀⃠⃢₵⃣\u209D₸₇ₘₚ⃠₅₢₸₌ₚ");
                 Session.Config.IsSaveOnlyHasPhone = IsSaveOnlyHasPhone.Checked;
                 Session.Config.IntervalListMin = Convert.ToInt32(IntervalListMin.Text);
                 Session.Config.IntervalListMax = Convert.ToInt32(IntervalListMax.Text);
@@ -142,7 +142,7 @@ namespace Obsalin
                 Session.Config.IntervalDetailMin = Convert.ToInt32(IntervalDetailMin.Text);
                 Session.Config.IntervalDetailMax = Convert.ToInt32(IntervalDetailMax.Text);
                 Session.Config.FilterUrls = FilterUrls.Text;
-                Session.LastUpdate = DateTime.Now;
+                Session.LastUpdate = DateTime.UtcNow;
             }
             catch (Exception ex)
             {
