@@ -94,9 +94,9 @@ namespace Obsalin
             }
             var phone = !hasPhone ? "" : string.IsNullOrEmpty(cfg.PhoneFormat) ? user.phone : cfg.PhoneFormat.Split('X')[0] + local;
             var id = user.id.ToString();
-            var lead = Session.Results.Find(l => l.Id == id);
             if (Session.ListIds.Contains(id))
             {
+                var lead = Session.Results.Find(l => l.Id == id);
                 lead.Name = user.name;
                 lead.Phone = phone;
                 lead.Url = target.Url;
