@@ -9,6 +9,7 @@ namespace Obsalin
         public string Password { get; set; }
         public string IsSaveOnlyHasPhone { get; set; }
         public string Interval { get; set; }
+        public string GetList { get; set; }
         public string GetDetail { get; set; }
         public string NextPage { get; set; }
         public string Seconds { get; set; }
@@ -25,6 +26,7 @@ namespace Obsalin
             Password = "Password";
             IsSaveOnlyHasPhone = "Save only sellers with a phone";
             Interval = "Interval";
+            GetList = "Get list";
             GetDetail = "Get detail";
             NextPage = "Next page";
             Seconds = "seconds";
