@@ -132,17 +132,17 @@ namespace Obsalin
                     FilterUrls.Text = FilterUrls.Text.Left(FilterUrls.Text.Length - 1);
                 }
                 i = 3;
-                // every interval must convert before anything is stored
-                foreach (var box in new[] { IntervalListMin, IntervalListMax, IntervalNextPageMin, IntervalNextPageMax, IntervalDetailMin, IntervalDetailMax }) Convert.ToInt32(box.Text);
+                // every interval converts before anything is stored
+                var intervals = new[] { IntervalListMin, IntervalListMax, IntervalNextPageMin, IntervalNextPageMax, IntervalDetailMin, IntervalDetailMax }.Select(box => Convert.ToInt32(box.Text)).ToArray();
                 Session.Config.Username = Username.Text;
                 Session.Config.Password = (Password.Text).EncryptRSA("₠₵₣₲₀⃠⃢₵⃣\u209D₸₇ₘₚ⃠₅₢₸₌ₚ");
                 Session.Config.IsSaveOnlyHasPhone = IsSaveOnlyHasPhone.Checked;
-                Session.Config.IntervalListMin = Convert.ToInt32(IntervalListMin.Text);
-                Session.Config.IntervalListMax = Convert.ToInt32(IntervalListMax.Text);
-                Session.Config.IntervalNextPageMin = Convert.ToInt32(IntervalNextPageMin.Text);
-                Session.Config.IntervalNextPageMax = Convert.ToInt32(IntervalNextPageMax.Text);
-                Session.Config.IntervalDetailMin = Convert.ToInt32(IntervalDetailMin.Text);
-                Session.Config.IntervalDetailMax = Convert.ToInt32(IntervalDetailMax.Text);
+                Session.Config.IntervalListMin = intervals[0];
+                Session.Config.IntervalListMax = intervals[1];
+                Session.Config.IntervalNextPageMin = intervals[2];
+                Session.Config.IntervalNextPageMax = intervals[3];
+                Session.Config.IntervalDetailMin = intervals[4];
+                Session.Config.IntervalDetailMax = intervals[5];
                 Session.Config.FilterUrls = FilterUrls.Text;
                 Session.LastUpdate = DateTime.UtcNow;
                 DialogResult = DialogResult.OK;
