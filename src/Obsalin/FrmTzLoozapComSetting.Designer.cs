@@ -1,4 +1,3 @@
-using Obsalin;
 using Sunny.UI;
 using System.Drawing;
 using System.Reflection;
