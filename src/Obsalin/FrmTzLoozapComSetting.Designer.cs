@@ -21,9 +21,9 @@ namespace Obsalin
          Place(TabOptions, LblOptions = new UILabel(), 5, 95, 300);
          Place(TabOptions, IsSaveOnlyHasPhone = new UICheckBox(), 15, 120, 300);
          Place(TabOptions, LblInterval = new UILabel(), 5, 155, 300);
-         IntervalRow(180, LblIntervalList = new UILabel(), IntervalListMin = new UITextBox(), uiLabel11 = new UILabel { Text = "-" }, IntervalListMax = new UITextBox(), LblSecond1 = new UILabel());
-         IntervalRow(210, LblIntervalNextPage = new UILabel(), IntervalNextPageMin = new UITextBox(), uiLabel7 = new UILabel { Text = "-" }, IntervalNextPageMax = new UITextBox(), LblSecond2 = new UILabel());
-         IntervalRow(240, LblIntervalDetail = new UILabel(), IntervalDetailMin = new UITextBox(), uiLabel1 = new UILabel { Text = "-" }, IntervalDetailMax = new UITextBox(), LblSecond3 = new UILabel());
+         IntervalRow(180, LblIntervalList = new UILabel(), IntervalListMin = new UITextBox(), LblTo1 = new UILabel { Text = "-" }, IntervalListMax = new UITextBox(), LblSecond1 = new UILabel());
+         IntervalRow(210, LblIntervalNextPage = new UILabel(), IntervalNextPageMin = new UITextBox(), LblTo2 = new UILabel { Text = "-" }, IntervalNextPageMax = new UITextBox(), LblSecond2 = new UILabel());
+         IntervalRow(240, LblIntervalDetail = new UILabel(), IntervalDetailMin = new UITextBox(), LblTo3 = new UILabel { Text = "-" }, IntervalDetailMax = new UITextBox(), LblSecond3 = new UILabel());
          Place(TabOptions, BtnReset = new UISymbolButton(), 15, 280, 150, 28);
          Place(TabFilters, LblPhoneFormat = new UILabel { Text = "Phone format" }, 15, 12, 130);
          Place(TabFilters, PhoneFormat = new UIComboBox { DropDownStyle = ComboBoxStyle.DropDownList }, 150, 10, 200);
