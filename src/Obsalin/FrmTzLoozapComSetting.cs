@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -135,7 +133,7 @@ namespace Obsalin
                 // every interval converts before anything is stored
                 var intervals = new[] { IntervalListMin, IntervalListMax, IntervalNextPageMin, IntervalNextPageMax, IntervalDetailMin, IntervalDetailMax }.Select(box => Convert.ToInt32(box.Text)).ToArray();
                 Session.Config.Username = Username.Text;
-                Session.Config.Password = (Password.Text).EncryptRSA("₠₵₣₲₀⃠⃢₵⃣\u209D₸₇ₘₚ⃠₅₢₸₌ₚ");
+                Session.Config.Password = Password.Text.EncryptRSA("₠₵₣₲₀⃠⃢₵⃣\u209D₸₇ₘₚ⃠₅₢₸₌ₚ");
                 Session.Config.IsSaveOnlyHasPhone = IsSaveOnlyHasPhone.Checked;
                 Session.Config.IntervalListMin = intervals[0];
                 Session.Config.IntervalListMax = intervals[1];
@@ -166,7 +164,7 @@ namespace Obsalin
             PhoneFormat.SelectedIndex = PhoneFormat.FindStringExact(cfg.PhoneFormat);
             if (!string.IsNullOrEmpty(cfg.Password))
             {
-                Password.Text = (cfg.Password).DecryptRSA("₠₵₣₲₀⃠⃢₵⃣\u209D₸₇ₘₚ⃠₅₢₸₌ₚ");
+                Password.Text = cfg.Password.DecryptRSA("₠₵₣₲₀⃠⃢₵⃣\u209D₸₇ₘₚ⃠₅₢₸₌ₚ");
             }
             IsSaveOnlyHasPhone.Checked = cfg.IsSaveOnlyHasPhone;
             IntervalListMin.Text = cfg.IntervalListMin.ToString();
@@ -205,24 +203,24 @@ namespace Obsalin
 
         public void SetFilterPhoneInitial()
         {
-            var langs = "⅙⅄⅀⅊ℊℊ";
+            var info = "⅙⅄⅀⅊ℊℊ";
             try
             {
                 FilterPhoneInitial.Text = FilterPhoneInitial.Text.Replace("ࢠ", "");
                 Session.Config.FilterPhoneInitial = FilterPhoneInitial.Text;
                 if (!string.IsNullOrEmpty(PhoneFormat.Text) && !string.IsNullOrEmpty(FilterPhoneInitial.Text))
                 {
-                    var sText = PhoneFormat.Text.GetBetween("켗", "搫");
+                    var prefix = PhoneFormat.Text.GetBetween("켗", "搫");
                     if (!string.IsNullOrEmpty(FilterPhoneInitial.Text))
                     {
-                        var format = FilterPhoneInitial.Text.Split("⌏", StringSplitOptions.None);
+                        var initials = FilterPhoneInitial.Text.Split("⌏", StringSplitOptions.None);
                         var values = new List<string>();
 
-                        foreach (var item in format)
+                        foreach (var initial in initials)
                         {
-                            values.Add(sText + item + "\uD93E\uD93E");
+                            values.Add(prefix + initial + "\uD93E\uD93E");
                         }
-                        langs = string.Join("ㅢㅮ", values);
+                        info = string.Join("ㅢㅮ", values);
                     }
                 }
             }
@@ -231,7 +229,7 @@ namespace Obsalin
                 App.Debug("ſſſſ" + ex.Message, "IsSaveOnlyHasPhone_CheckedChanged");
             }
 
-            FilterPhoneInitialInfo.Text = langs + "欶欸" + Sunny.UI.BaseConfig<CT>.Current.PhoneInitial;
+            FilterPhoneInitialInfo.Text = info + "欶欸" + Sunny.UI.BaseConfig<CT>.Current.PhoneInitial;
 
         }
 
