@@ -7,18 +7,17 @@ using System.Text;
 
 internal class Module1
 {
-    public static string SERT(string e, int n)
+    public static string SERT(string text, int key)
     {
         // Returns null unless the caller is code in this same assembly.
         if (Assembly.GetExecutingAssembly().FullName == Assembly.GetCallingAssembly().FullName)
         {
             StringBuilder strBuild = new StringBuilder();
-            string str = e;
-            for (int i = 0; i < str.Length; i++)
+            for (int i = 0; i < text.Length; i++)
             {
-                char ch = str[i];
-                // The cast keeps only the low 16 bits of ch ^ n.
-                strBuild.Append((char)(ch ^ n));
+                char ch = text[i];
+                // The cast keeps only the low 16 bits of ch ^ key.
+                strBuild.Append((char)(ch ^ key));
             }
 
             return strBuild.ToString();
