@@ -3,7 +3,6 @@
  * 1, a limit of 6, empty lists and zero counts, while SetData later swaps in whole result and log
  * lists and refreshes LastUpdate.
  */
-using Obsalin;
 using System;
 using System.Collections.Generic;
 
